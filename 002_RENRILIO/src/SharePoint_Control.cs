@@ -13,8 +13,6 @@ using System.IO;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Utilities;
-using Microsoft.SharePoint.WebPartPages;
-using Microsoft.SharePoint.Navigation;
 // OS version compat
 using Microsoft.Win32;
 // RENRILIO EventLog compat

@@ -130,4 +130,30 @@ namespace cnfchkui
 
         #endregion
     }
+
+    /// <summary>
+    /// A property name with its PropertyOrder, compared by order so that an ArrayList of pairs
+    /// sorts into display order
+    /// </summary>
+    public class PropertyOrderPair : IComparable
+    {
+        private int _order;
+        private string _name;
+
+        public string Name
+        {
+            get { return _name; }
+        }
+
+        public PropertyOrderPair(string name, int order)
+        {
+            _order = order;
+            _name = name;
+        }
+
+        public int CompareTo(object obj)
+        {
+            return _order.CompareTo(((PropertyOrderPair)obj)._order);
+        }
+    }
 }

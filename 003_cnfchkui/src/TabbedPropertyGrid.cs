@@ -28,6 +28,36 @@ namespace cnfchkui
             form.KeyDown += new KeyEventHandler(Form_KeyDown);
         }
 
+        // Tab pressed in the grid's editor is taken as a command or dialog key before the form's
+        // KeyDown sees it (under Mono always), so it is handed to Form_KeyDown here.
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            KeyEventArgs e = new KeyEventArgs(keyData);
+            Form_KeyDown(this, e);
+            return e.Handled || base.ProcessCmdKey(ref msg, keyData);
+        }
+
+        // Mono's grid sets a string property without asking its TypeConverter (such as
+        // IPConverter), so the converter is asked here and a value that it refuses is put back.
+        protected override void OnPropertyValueChanged(PropertyValueChangedEventArgs e)
+        {
+            string text = e.ChangedItem.Value as string;
+            try
+            {
+                if (text != null)
+                {
+                    e.ChangedItem.PropertyDescriptor.Converter.ConvertFrom(text);
+                }
+            }
+            catch (Exception)
+            {
+                e.ChangedItem.PropertyDescriptor.SetValue(this.SelectedObject, e.OldValue);
+                this.Refresh();
+                return;
+            }
+            base.OnPropertyValueChanged(e);
+        }
+
         private void Form_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode != Keys.Tab)
