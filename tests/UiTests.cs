@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
@@ -57,16 +58,23 @@ public class UiTests
         Assert.ThrowsAny<Exception>(() => converter.ConvertFrom("10.1"));
     }
 
-    // Tab as it reaches the grid from its editor; true when the grid keeps the key
-    static bool Tab(PropertyGrid grid)
+    static IEnumerable<Control> Inside(Control control)
     {
-        Message key = Message.Create(grid.Handle, 0x100, (IntPtr)Keys.Tab, IntPtr.Zero);
+        return control.Controls.Cast<Control>().SelectMany(child => Inside(child).Concat(new[] { child }));
+    }
+
+    // The grid's editor holding the text, then Tab as it reaches the grid from there; true when the grid keeps the key
+    static bool Tab(PropertyGrid grid, string text)
+    {
+        Control editor = Inside(grid).OfType<TextBox>().Single();
+        editor.Text = text;
+        Message key = Message.Create(editor.Handle, 0x100, (IntPtr)Keys.Tab, IntPtr.Zero);
         return (bool)typeof(PropertyGrid).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance)
             .Invoke(grid, new object[] { key, Keys.Tab });
     }
 
     [Fact]
-    public void TabStepsThroughTheSettingsAndIsReleasedOnTheLast()
+    public void TabKeepsTheTypedSettingStepsToTheNextAndIsReleasedOnTheLast()
     {
         using (frmSetParameters parameters = new frmSetParameters(0))
         {
@@ -75,12 +83,33 @@ public class UiTests
             GridItem[] settings = grid.SelectedGridItem.Parent.GridItems.Cast<GridItem>().ToArray();
 
             grid.SelectedGridItem = settings[0];
-            Assert.True(Tab(grid));
+            Assert.True(Tab(grid, "corp"));
+            Assert.Equal("corp", settings[0].PropertyDescriptor.GetValue(grid.SelectedObject));
             Assert.Equal(settings[1].Label, grid.SelectedGridItem.Label);
 
             grid.SelectedGridItem = settings[settings.Length - 1];
-            Assert.False(Tab(grid));
+            Assert.False(Tab(grid, "admin"));
             Assert.Equal(settings[settings.Length - 1].Label, grid.SelectedGridItem.Label);
+        }
+    }
+
+    [Fact]
+    public void TheGridRefusesAnInvalidAddress()
+    {
+        using (frmSetParameters parameters = new frmSetParameters(0))
+        {
+            parameters.Show();
+            ((ComboBox)parameters.Controls["settingsCombo"]).SelectedIndex = 2;
+            PropertyGrid grid = (PropertyGrid)parameters.Controls["propertyGrid"];
+            PropertyDescriptor spa = TypeDescriptor.GetProperties(grid.SelectedObject)["Spa_IP_Address"];
+            GridItem address = grid.SelectedGridItem.Parent.Parent.GridItems.Cast<GridItem>()
+                .SelectMany(category => category.GridItems.Cast<GridItem>()).Single(item => item.PropertyDescriptor.Name == spa.Name);
+
+            grid.SelectedGridItem = address;
+            Tab(grid, "10.1.2.3");
+            grid.SelectedGridItem = address;
+            Tab(grid, "spa.example");
+            Assert.Equal("10.1.2.3", spa.GetValue(grid.SelectedObject));
         }
     }
 }

@@ -29,32 +29,52 @@ namespace cnfchkui
         }
 
         // Tab pressed in the grid's editor is taken as a command or dialog key before the form's
-        // KeyDown sees it (under Mono always), so it is handed to Form_KeyDown here.
+        // KeyDown sees it (under Mono always), so it is handed to Form_KeyDown here. The text typed
+        // in the editor is first committed as Enter commits it, since Mono's grid drops it when the
+        // selection moves, and the editor then takes the next setting.
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             KeyEventArgs e = new KeyEventArgs(keyData);
+            Control editor = Control.FromHandle(msg.HWnd) as TextBox;
+            if (e.KeyCode == Keys.Tab && editor != null)
+            {
+                Message enter = Message.Create(msg.HWnd, msg.Msg, (IntPtr)Keys.Enter, msg.LParam);
+                editor.PreProcessMessage(ref enter);
+            }
             Form_KeyDown(this, e);
+            if (e.Handled && editor != null)
+            {
+                editor.Focus();
+            }
             return e.Handled || base.ProcessCmdKey(ref msg, keyData);
         }
 
         // Mono's grid sets a string property without asking its TypeConverter (such as
-        // IPConverter), so the converter is asked here and a value that it refuses is put back.
+        // IPConverter) and gives the new value as the old one, so the converter is asked here and
+        // a value that it refuses is replaced by the last one that the setting had.
+        private object lastValue;
+
+        protected override void OnSelectedGridItemChanged(SelectedGridItemChangedEventArgs e)
+        {
+            lastValue = e.NewSelection.Value;
+            base.OnSelectedGridItemChanged(e);
+        }
+
         protected override void OnPropertyValueChanged(PropertyValueChangedEventArgs e)
         {
-            string text = e.ChangedItem.Value as string;
             try
             {
-                if (text != null)
+                if (e.ChangedItem.Value is string)
                 {
-                    e.ChangedItem.PropertyDescriptor.Converter.ConvertFrom(text);
+                    e.ChangedItem.PropertyDescriptor.Converter.ConvertFrom(e.ChangedItem.Value);
                 }
             }
             catch (Exception)
             {
-                e.ChangedItem.PropertyDescriptor.SetValue(this.SelectedObject, e.OldValue);
-                this.Refresh();
+                e.ChangedItem.PropertyDescriptor.SetValue(this.SelectedObject, lastValue);
                 return;
             }
+            lastValue = e.ChangedItem.Value;
             base.OnPropertyValueChanged(e);
         }
 
