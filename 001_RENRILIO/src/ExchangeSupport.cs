@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.DirectoryServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using Microsoft.Win32;
@@ -38,18 +39,19 @@ namespace RENRILIO
 			DirectorySearcher configSearcher = null;
 			try
 			{
-				DirectoryEntry rootDSE = new DirectoryEntry("LDAP://RootDSE");
-				if (rootDSE != null)
+				using (DirectoryEntry rootDSE = new DirectoryEntry("LDAP://RootDSE"))
 				{
-					// The configuration naming context is read from RootDSE so that the search
-					// starts at the forest's configuration partition.
-					DirectoryEntry confEntry = new DirectoryEntry("LDAP://" + rootDSE.Properties["configurationNamingContext"].Value);
-					if (confEntry != null)
+					if (rootDSE != null)
 					{
-						configSearcher = new DirectorySearcher(confEntry);
+						// The configuration naming context is read from RootDSE so that the search
+						// starts at the forest's configuration partition.
+						DirectoryEntry confEntry = new DirectoryEntry("LDAP://" + rootDSE.Properties["configurationNamingContext"].Value);
+						if (confEntry != null)
+						{
+							configSearcher = new DirectorySearcher(confEntry);
+						}
 					}
 				}
-				rootDSE.Dispose();
 			}
 			catch (Exception)
 			{
@@ -133,11 +135,10 @@ namespace RENRILIO
 					DirectoryEntry sRes_Entry = sResult.GetDirectoryEntry();
 					DirectoryEntries childEntries = sRes_Entry.Children;
 					temp_list.Add(sRes_Entry.Name);
-					// These values are converted with ToString without a null check, so a storage
-					// group missing either path attribute throws out of this method instead of
-					// being listed as a failure.
-					temp_list.Add(sRes_Entry.Properties[msExchESEParamLogFilePath].Value.ToString());
-					temp_list.Add(sRes_Entry.Properties[msExchESEParamSystemPath].Value.ToString());
+					// A missing path attribute reads as an empty string, and the group or database
+					// lacking it is listed as a failure.
+					temp_list.Add(Convert.ToString(sRes_Entry.Properties[msExchESEParamLogFilePath].Value));
+					temp_list.Add(Convert.ToString(sRes_Entry.Properties[msExchESEParamSystemPath].Value));
 					// Get the list of database's under storage group
 					if (childEntries != null) // database's exist
 					{
@@ -146,12 +147,12 @@ namespace RENRILIO
 							if (ch_Entry != null) // atleast one database exist
 							{
 								string db_name = ch_Entry.Properties[cn].Value.ToString();
-								string db_edb_file = ch_Entry.Properties[msExchEDBFile].Value.ToString();
-								string str_grp_logfilepath = sRes_Entry.Properties[msExchESEParamLogFilePath].Value.ToString();
+								string db_edb_file = Convert.ToString(ch_Entry.Properties[msExchEDBFile].Value);
+								string str_grp_logfilepath = Convert.ToString(sRes_Entry.Properties[msExchESEParamLogFilePath].Value);
 								// A true result means the database file shares the log volume, so
 								// the database goes to failDB and the overall status becomes
-								// ERROR.
-								if (Check_Same_Volumes(str_grp_logfilepath.ToCharArray(), db_edb_file.ToCharArray()))
+								// ERROR, as it does when either path is missing.
+								if (db_edb_file.Length == 0 || str_grp_logfilepath.Length == 0 || Check_Same_Volumes(str_grp_logfilepath.ToCharArray(), db_edb_file.ToCharArray()))
 								{
 									failDB.Add(db_name);
 									retStatus = ERROR;
@@ -160,13 +161,15 @@ namespace RENRILIO
 								{
 									passDB.Add(db_name);
 								}
+								ch_Entry.Dispose();
 							}
 						}
 					}
-					// A storage group passes only when its log path and system path are exactly
-					// equal as strings, so any difference in case or a trailing separator puts it
-					// in the fail list.
-					if (sRes_Entry.Properties[msExchESEParamLogFilePath].Value.ToString() != sRes_Entry.Properties[msExchESEParamSystemPath].Value.ToString())
+					// A storage group passes only when it has a log path and its system path is
+					// exactly equal to it as a string, so any difference in case or a trailing
+					// separator puts it in the fail list.
+					string str_logfilepath = Convert.ToString(sRes_Entry.Properties[msExchESEParamLogFilePath].Value);
+					if (str_logfilepath.Length == 0 || str_logfilepath != Convert.ToString(sRes_Entry.Properties[msExchESEParamSystemPath].Value))
 					{
 						failGrp.Add(sRes_Entry.Name);
 						retStatus = ERROR;
@@ -178,15 +181,19 @@ namespace RENRILIO
 					sRes_Entry.Dispose();
 				}
 			}
+			returnSet.Dispose();
+			exchSearch.SearchRoot.Dispose();
+			exchSearch.Dispose();
 			return retStatus;
 		}
 
 		public static bool Check_Same_Volumes(char[] str_grp, char[] db_edb_file)
 		{
-			// Only the first character of each path is compared, so "D:\Logs" and "D:\Data\db.edb"
-			// count as the same volume and "D:\..." against "E:\..." does not. An empty array
-			// makes the index throw.
-			if (str_grp[0] == db_edb_file[0])
+			// The volume of a path is what comes before its first separator, or the \\server\share
+			// of a network path, compared without regard to case: "D:\Logs" and "d:\Data\db.edb"
+			// are on the same volume, "\\srv1\share\Logs" and "\\srv2\share\Data" are not.
+			Regex volume = new Regex(@"^(\\\\[^\\]*\\[^\\]*|[^\\]*)");
+			if (String.Equals(volume.Match(new string(str_grp)).Value, volume.Match(new string(db_edb_file)).Value, StringComparison.OrdinalIgnoreCase))
 			{
 				return true;
 			}
@@ -231,6 +238,8 @@ namespace RENRILIO
 					DirectoryEntry confEntry = sResult.GetDirectoryEntry();
 					exchSearcher = new DirectorySearcher(confEntry);
 				}
+				configSearcher.SearchRoot.Dispose();
+				configSearcher.Dispose();
 			}
 			return exchSearcher;
 		}

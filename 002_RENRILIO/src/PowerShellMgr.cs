@@ -147,9 +147,9 @@ namespace RENRILIO
                     for (int iResultNum = 0; iResultNum < results.Count; iResultNum++ )
                     {
                         PSObject obj = results[iResultNum];
-                        // Throws if a result lacks the named member, because the indexer returns
-                        // null.
-                        object objValue = obj.Members[arrFieldNames[iFieldNum]].Value;
+                        // A result that lacks the named member gives null, as a null value does.
+                        PSMemberInfo member = obj.Members[arrFieldNames[iFieldNum]];
+                        object objValue = member != null ? member.Value : null;
                         arrResultValues[(iFieldNum * results.Count) + iResultNum] = objValue != null ? objValue.ToString() : null;
                     }
                 }

@@ -67,84 +67,86 @@ namespace RENRILIO
            string strSACrawlStatusAll0 = null;
  
           //Arg. cfgchk cannot communicate to this dynamic library using stdin, therefore I am adding this to the initializeSPData function
-            StreamWriter file = new StreamWriter(@"SPData.txt");
+            using (StreamWriter file = new StreamWriter(@"SPData.txt"))
+            {
  
-            string sVersion = System.Environment.Version.ToString();
-            Console.WriteLine("CLR Version: {0}", sVersion);
+                string sVersion = System.Environment.Version.ToString();
+                Console.WriteLine("CLR Version: {0}", sVersion);
 
-            // Every later step depends on this value: the farm check prints it, and
-            // isSharePointFoundationOnly and the search gate compare against it, so it must be
-            // read first. An empty string means the farm could not be reached.
-            strSpVersion = getFarmVersionInternal();
-            Console.WriteLine("strSpVersion: {0}", strSpVersion);
-            file.WriteLine("SPVersion:" + strSpVersion);
+                // Every later step depends on this value: the farm check prints it, and
+                // isSharePointFoundationOnly and the search gate compare against it, so it must be
+                // read first. An empty string means the farm could not be reached.
+                strSpVersion = getFarmVersionInternal();
+                Console.WriteLine("strSpVersion: {0}", strSpVersion);
+                file.WriteLine("SPVersion:" + strSpVersion);
 
-            iIsFarm = isFarmInternal();
-            // isFarmInternal returns 0 when more than one server is in the farm, so 0 is written
-            // as Distributed and 1 (single server, no farm or error) as Standalone.
-            if (iIsFarm == 0)    {
-                Console.WriteLine("iIsFarm: {0}", iIsFarm);
-                file.WriteLine("IsFarm:Distributed");
-            }
-            else {
-                Console.WriteLine("iIsFarm: {0}", iIsFarm);
-                file.WriteLine("IsFarm:Standalone");
-            }
-
-            strArrSPAdminUsers = GetSPAdminUserInternal();
-            if (strArrSPAdminUsers != null)
-            {
-                for(int i=0; i<strArrSPAdminUsers.Length; i++)
-                {
-                    // Each name is followed by a comma, so the line ends with a trailing comma,
-                    // e.g. two admins give "A,B,". With no admins or a failed lookup the field is
-                    // written empty.
-                    strSPAdmins = strSPAdmins + strArrSPAdminUsers[i] + ",";
-                    Console.WriteLine("strArrSPAdminUsers: {0}", strArrSPAdminUsers[i]);
+                iIsFarm = isFarmInternal();
+                // isFarmInternal returns 0 when more than one server is in the farm, so 0 is written
+                // as Distributed and 1 (single server, no farm or error) as Standalone.
+                if (iIsFarm == 0)    {
+                    Console.WriteLine("iIsFarm: {0}", iIsFarm);
+                    file.WriteLine("IsFarm:Distributed");
                 }
-            }
-            Console.WriteLine("strTempSPAdmins: {0}", strSPAdmins);
-            file.WriteLine("SPAdministrators:" + strSPAdmins);
-            //2010 SP1+ or 2013
-            if (isSharePointFoundationOnly() == 0 && String.Compare(strSpVersion, strVersionSharePoint2010SP1) >= 0)
-            {
-                // Returns one entry per search service application, so every application is listed
-                // and not only the first.
-                strSACrawlStatus = GetSACrawlStatusInternal();
-                if (strSACrawlStatus != null)
+                else {
+                    Console.WriteLine("iIsFarm: {0}", iIsFarm);
+                    file.WriteLine("IsFarm:Standalone");
+                }
+
+                strArrSPAdminUsers = GetSPAdminUserInternal();
+                if (strArrSPAdminUsers != null)
                 {
-                    for(int i=0; i<strSACrawlStatus.Length; i++)
+                    for(int i=0; i<strArrSPAdminUsers.Length; i++)
                     {
-                        // Founding issue 29476717 where we were only getting the SACrawlStatus for the 
-                        // first Search Application, which for systems constained with the same search
-                        // service as the portal would always show it as crawling.
-                        strSACrawlStatusAll0 = strSACrawlStatusAll0 + strSACrawlStatus[i] + ",";
-                        Console.WriteLine("strSACrawlStatus: {0}", strSACrawlStatus[i]);
+                        // Each name is followed by a comma, so the line ends with a trailing comma,
+                        // e.g. two admins give "A,B,". With no admins or a failed lookup the field is
+                        // written empty.
+                        strSPAdmins = strSPAdmins + strArrSPAdminUsers[i] + ",";
+                        Console.WriteLine("strArrSPAdminUsers: {0}", strArrSPAdminUsers[i]);
                     }
-                    Console.WriteLine("strTempSACrawlStatus: {0}", strSACrawlStatusAll0);
-                    file.WriteLine("SACrawlStatus:" + strSACrawlStatusAll0);
                 }
-                else
+                Console.WriteLine("strTempSPAdmins: {0}", strSPAdmins);
+                file.WriteLine("SPAdministrators:" + strSPAdmins);
+                //2010 SP1+ or 2013
+                if (isSharePointFoundationOnly() == 0 && String.Compare(strSpVersion, strVersionSharePoint2010SP1) >= 0)
                 {
-                    file.WriteLine("SACrawlStatus: No Search Sercive Application Found");
-                }
+                    // Returns one entry per search service application, so every application is listed
+                    // and not only the first.
+                    strSACrawlStatus = GetSACrawlStatusInternal();
+                    if (strSACrawlStatus != null)
+                    {
+                        for(int i=0; i<strSACrawlStatus.Length; i++)
+                        {
+                            // Founding issue 29476717 where we were only getting the SACrawlStatus for the 
+                            // first Search Application, which for systems constained with the same search
+                            // service as the portal would always show it as crawling.
+                            strSACrawlStatusAll0 = strSACrawlStatusAll0 + strSACrawlStatus[i] + ",";
+                            Console.WriteLine("strSACrawlStatus: {0}", strSACrawlStatus[i]);
+                        }
+                        Console.WriteLine("strTempSACrawlStatus: {0}", strSACrawlStatusAll0);
+                        file.WriteLine("SACrawlStatus:" + strSACrawlStatusAll0);
+                    }
+                    else
+                    {
+                        file.WriteLine("SACrawlStatus: No Search Sercive Application Found");
+                    }
 
-                strSAQueryStatus = GetSAQueryStatusInternal();
-                if (strSAQueryStatus != null)
-                {
-                    // Only the first status is written even if the cmdlet returns several
-                    // services.
-                    Console.WriteLine("SAQueryStatus: {0}", strSAQueryStatus[0]);
-                    file.WriteLine("SAQueryStatus:" + strSAQueryStatus[0]);
+                    strSAQueryStatus = GetSAQueryStatusInternal();
+                    if (strSAQueryStatus != null)
+                    {
+                        // Only the first status is written even if the cmdlet returns several
+                        // services.
+                        Console.WriteLine("SAQueryStatus: {0}", strSAQueryStatus[0]);
+                        file.WriteLine("SAQueryStatus:" + strSAQueryStatus[0]);
+                    }
                 }
+                else {
+                    file.WriteLine("SACrawlStatus: The test is performed for SharePoint Server 2010 SP1 or later and SharePoint Server 2013");
+                    file.WriteLine("SAQueryStatus: The test is performed for SharePoint Server 2010 SP1 or later and SharePoint Server 2013");
+                }
+                // Closing flushes the buffered writer; the using block also closes it when an
+                // exception ends the method early.
+                file.Close();
             }
-            else {
-                file.WriteLine("SACrawlStatus: The test is performed for SharePoint Server 2010 SP1 or later and SharePoint Server 2013");
-                file.WriteLine("SAQueryStatus: The test is performed for SharePoint Server 2010 SP1 or later and SharePoint Server 2013");
-            }
-            // Closing flushes the buffered writer. An exception before this point leaves
-            // SPData.txt incomplete, because the writer is not in a using block.
-            file.Close();
             return 1;
         }
 
@@ -217,8 +219,7 @@ namespace RENRILIO
 
         public static void populateProductHashTable()
         {
-            // Built once and then reused across calls. Lookups are by exact key text, so a key
-            // with extra spaces will not match a registry value that lacks them.
+            // Built once and then reused across calls. Lookups are by exact key text.
             if (_products == null)
             {
                 _products = new System.Collections.Hashtable();
@@ -239,7 +240,7 @@ namespace RENRILIO
                 _products.Add("CBF97833-C73A-4BAF-9ED3-D47B3CFF51BE", "SharePoint Server 2013 Preview");
                 _products.Add("B7D84C2B-0754-49E4-B7BE-7EE321DCE0A9", "SharePoint Server 2013 Enterprise");
                 _products.Add("298A586A-E3C1-42F0-AFE0-4BCFDC2E7CD0", "SharePoint Server 2013 Enterprise Preview");
-                _products.Add("D6B57A0D-AE69-4A3E-B031-1F993EE52EDC ", "Microsoft Office Web Apps Server 2013");
+                _products.Add("D6B57A0D-AE69-4A3E-B031-1F993EE52EDC", "Microsoft Office Web Apps Server 2013");
                 _products.Add("9FF54EBC-8C12-47D7-854F-3865D4BE8118", "SharePoint Foundation 2013");
                 _products.Add("435D4D60-F4CF-421D-ABC8-129E4B57F7A6", "SharePoint Foundation 2016");
                 _products.Add("4F593424-7178-467A-B612-D02D85C56940", "SharePoint Server 2016");
@@ -399,11 +400,14 @@ namespace RENRILIO
                 {
                     foreach (SPSite site in webApp.Sites)
                     {
-                        // Stops at the first site collection that fails the probe. Returns 1 if
-                        // any site fails, and 0 only when every site passes or none exist.
-                        if (!SharePoint_Control.CheckCredentials(site))
+                        using (site)
                         {
-                            return 1;
+                            // Stops at the first site collection that fails the probe. Returns 1 if
+                            // any site fails, and 0 only when every site passes or none exist.
+                            if (!SharePoint_Control.CheckCredentials(site))
+                            {
+                                return 1;
+                            }
                         }
                     }
                 }
@@ -557,13 +561,16 @@ namespace RENRILIO
                 List<string> adminList = new List<string>();
                 // Assumes the first site of the central administration web application holds the
                 // Farm Administrators group. Any failure is logged and the result is null.
-                SPWeb site = SPAdministrationWebApplication.Local.Sites[0].OpenWeb();
-                SPUserCollection users = site.SiteGroups["Farm Administrators"].Users;
-
-                foreach (SPUser user in users)
+                using (SPSite adminSite = SPAdministrationWebApplication.Local.Sites[0])
+                using (SPWeb site = adminSite.OpenWeb())
                 {
-                   // Each user is recorded with user.ToString().
-                   adminList.Add(user.ToString());     
+                    SPUserCollection users = site.SiteGroups["Farm Administrators"].Users;
+
+                    foreach (SPUser user in users)
+                    {
+                       // Each user is recorded with user.ToString().
+                       adminList.Add(user.ToString());     
+                    }
                 }
                 arrSPAdmins = new string[adminList.Count];
 

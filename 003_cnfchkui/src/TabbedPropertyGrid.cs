@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace cnfchkui
 {
     /// <summary>
-    /// Property grid in which Tab steps through the visible settings in display order instead of
-    /// leaving the control.
+    /// Property grid in which Tab (Shift+Tab backward) steps through the visible settings in display
+    /// order instead of leaving the control.
     /// </summary>
     class TabbedPropertyGrid : PropertyGrid
     {
@@ -31,15 +32,15 @@ namespace cnfchkui
         // Tab pressed in the grid's editor is taken as a command or dialog key before the form's
         // KeyDown sees it (under Mono always), so it is handed to Form_KeyDown here. The text typed
         // in the editor is first committed as Enter commits it, since Mono's grid drops it when the
-        // selection moves, and the editor then takes the next setting.
+        // selection moves, and the editor then takes the next setting. Enter is given as a dialog
+        // key without modifiers, since the grid does not commit on Shift+Enter.
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             KeyEventArgs e = new KeyEventArgs(keyData);
             Control editor = Control.FromHandle(msg.HWnd) as TextBox;
             if (e.KeyCode == Keys.Tab && editor != null)
             {
-                Message enter = Message.Create(msg.HWnd, msg.Msg, (IntPtr)Keys.Enter, msg.LParam);
-                editor.PreProcessMessage(ref enter);
+                typeof(Control).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { Keys.Enter });
             }
             Form_KeyDown(this, e);
             if (e.Handled && editor != null)
@@ -109,16 +110,21 @@ namespace cnfchkui
 
             int index = gridItems.IndexOf(selectedItem);
 
-            // On the last setting the key is passed on, letting Tab move to the next control on
-            // the form. An item not in the list gives -1 and moves to the first one.
-            if (index == gridItems.Count - 1)
+            // On the last setting (the first with Shift) the key is passed on, letting Tab move to
+            // the next control on the form. An item not in the list gives -1 and moves to the first one.
+            if (index == (e.Shift ? 0 : gridItems.Count - 1))
             {
                 e.Handled = false;
                 e.SuppressKeyPress = false;
                 return;
             }
 
-            if (index < gridItems.Count - 1)
+            if (e.Shift && index > 0)
+            {
+                index--;
+                this.SelectedGridItem = gridItems[index];
+            }
+            else if (index < gridItems.Count - 1)
             {
                 index++;
                 this.SelectedGridItem = gridItems[index];

@@ -13,7 +13,7 @@ using Microsoft.SharePoint.Search.Administration;
 
 namespace Microsoft.SharePoint
 {
-    public class SPSite
+    public class SPSite : IDisposable
     {
         private readonly XElement xml;
 
@@ -39,13 +39,18 @@ namespace Microsoft.SharePoint
         {
             return new SPWeb(xml);
         }
+
+        // A site read from the farm file holds nothing to release
+        public void Dispose()
+        {
+        }
     }
 
     public class SPQuota
     {
     }
 
-    public class SPWeb
+    public class SPWeb : IDisposable
     {
         private readonly XElement xml;
 
@@ -57,6 +62,10 @@ namespace Microsoft.SharePoint
         public Dictionary<string, SPGroup> SiteGroups
         {
             get { return xml.Elements("Group").ToDictionary(g => (string)g.Attribute("Name"), g => new SPGroup(g)); }
+        }
+
+        public void Dispose()
+        {
         }
     }
 

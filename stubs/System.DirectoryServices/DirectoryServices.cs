@@ -100,7 +100,7 @@ namespace System.DirectoryServices
         }
     }
 
-    public class DirectorySearcher
+    public class DirectorySearcher : IDisposable
     {
         private readonly DirectoryEntry searchRoot;
 
@@ -118,6 +118,15 @@ namespace System.DirectoryServices
         public int PageSize { get; set; }
         public TimeSpan ClientTimeout { get; set; }
         public bool Asynchronous { get; set; }
+
+        public DirectoryEntry SearchRoot
+        {
+            get { return searchRoot; }
+        }
+
+        public void Dispose()
+        {
+        }
 
         public SearchResult FindOne()
         {
@@ -153,7 +162,7 @@ namespace System.DirectoryServices
         }
     }
 
-    public class SearchResultCollection : IEnumerable
+    public class SearchResultCollection : IEnumerable, IDisposable
     {
         private readonly List<SearchResult> results;
 
@@ -170,6 +179,10 @@ namespace System.DirectoryServices
         public IEnumerator GetEnumerator()
         {
             return results.GetEnumerator();
+        }
+
+        public void Dispose()
+        {
         }
     }
 
