@@ -119,13 +119,12 @@ namespace RENRILIO
 
 			// Set the search option to retrieve Storage Groups
 			exchSearch.Filter = "((objectClass=msExchStorageGroup))";
-			exchSearch.PropertiesToLoad.Add("CN");
+			exchSearch.PropertiesToLoad.Add(cn);
 			exchSearch.PropertiesToLoad.Add(msExchRestore);
 			exchSearch.PropertiesToLoad.Add(objectGUID);
 			exchSearch.PropertiesToLoad.Add(msExchESEParamSystemPath);
 			exchSearch.PropertiesToLoad.Add(msExchESEParamLogFilePath);
 			exchSearch.SearchScope = SearchScope.Subtree;
-			List<string> temp_list = new List<string>();
 			SearchResultCollection returnSet = exchSearch.FindAll();
 			// With no storage groups found, nothing is added to any list and SUCCESS is returned.
 			if (returnSet != null && returnSet.Count > 0) // If any storage group exist
@@ -134,11 +133,6 @@ namespace RENRILIO
 				{
 					DirectoryEntry sRes_Entry = sResult.GetDirectoryEntry();
 					DirectoryEntries childEntries = sRes_Entry.Children;
-					temp_list.Add(sRes_Entry.Name);
-					// A missing path attribute reads as an empty string, and the group or database
-					// lacking it is listed as a failure.
-					temp_list.Add(Convert.ToString(sRes_Entry.Properties[msExchESEParamLogFilePath].Value));
-					temp_list.Add(Convert.ToString(sRes_Entry.Properties[msExchESEParamSystemPath].Value));
 					// Get the list of database's under storage group
 					if (childEntries != null) // database's exist
 					{
@@ -258,11 +252,10 @@ namespace RENRILIO
 				if (hEntry != null)
 				{
 					// Parse the first DNS label to retrive the NON FQDN
-					int dotIndex = 0;
 					// Everything before the first dot of the resolved host name is kept, so
 					// "mail01.corp.example" gives "mail01", which the caller upper-cases to
 					// "MAIL01".
-					dotIndex = hEntry.HostName.IndexOf('.');
+					int dotIndex = hEntry.HostName.IndexOf('.');
 					if (dotIndex < 0)
 					{
 						netbiosName = hEntry.HostName;
