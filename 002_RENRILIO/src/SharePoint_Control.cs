@@ -64,7 +64,7 @@ namespace RENRILIO
            // Founding issue 29476717 where we were only getting the SACrawlStatus for the 
            // first Search Application, which for systems constained with the same search
            // service as the portal would always show it as crawling.
-           string strSACrawlStatusAll0 = null;
+           string strSACrawlStatusAll = null;
  
           //Arg. cfgchk cannot communicate to this dynamic library using stdin, therefore I am adding this to the initializeSPData function
             using (StreamWriter file = new StreamWriter(@"SPData.txt"))
@@ -119,11 +119,11 @@ namespace RENRILIO
                             // Founding issue 29476717 where we were only getting the SACrawlStatus for the 
                             // first Search Application, which for systems constained with the same search
                             // service as the portal would always show it as crawling.
-                            strSACrawlStatusAll0 = strSACrawlStatusAll0 + strSACrawlStatus[i] + ",";
+                            strSACrawlStatusAll = strSACrawlStatusAll + strSACrawlStatus[i] + ",";
                             Console.WriteLine("strSACrawlStatus: {0}", strSACrawlStatus[i]);
                         }
-                        Console.WriteLine("strTempSACrawlStatus: {0}", strSACrawlStatusAll0);
-                        file.WriteLine("SACrawlStatus:" + strSACrawlStatusAll0);
+                        Console.WriteLine("strTempSACrawlStatus: {0}", strSACrawlStatusAll);
+                        file.WriteLine("SACrawlStatus:" + strSACrawlStatusAll);
                     }
                     else
                     {
@@ -183,9 +183,7 @@ namespace RENRILIO
             int iFarmSrvrCnt = 0;
             try
             {
-                Microsoft.SharePoint.Administration.SPFarm oFarm = null;
-
-                oFarm = SPFarm.Local;
+                SPFarm oFarm = SPFarm.Local;
                 if (oFarm != null)
                 {
                     foreach (SPServer oSrvr in oFarm.Servers)
@@ -339,9 +337,7 @@ namespace RENRILIO
             string sVersion = "";
             try
             {
-                Microsoft.SharePoint.Administration.SPFarm oFarm = null;
-
-                oFarm = SPFarm.Local;
+                SPFarm oFarm = SPFarm.Local;
                 if (oFarm != null)
                 {
                     sVersion = oFarm.BuildVersion.ToString();
@@ -517,7 +513,7 @@ namespace RENRILIO
             
         }
         //===================================================================================
-        // Function: GetSPShelllAdmins
+        // Function: GetSPShellAdmin
         //
         // Obtains a list of the users who are configured to be SPShell Admins.
         //
