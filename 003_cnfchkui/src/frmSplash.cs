@@ -68,7 +68,7 @@ namespace cnfchkui {
       String nmmProduct = "NetWorker Module for Microsoft";
       String avamarProduct = "RENRILIO Avamar for Windows";
 
-      bool flag = false;
+      bool productFound = false;
       int i = 0;
       while (app_reg_keys[i] != null) {
         // The index advances here, and a key that does not exist opens as null and is skipped.
@@ -77,14 +77,14 @@ namespace cnfchkui {
             foreach (String subkey_name in key.GetSubKeyNames()) {
               using (RegistryKey subkey = key.OpenSubKey(subkey_name)) {
                 // NMM is tested before Avamar for each entry, and the first match wins. The break
-                // leaves only this key's entries, so !flag stops later keys from overwriting. A
+                // leaves only this key's entries, so !productFound stops later keys from overwriting. A
                 // missing DisplayName gives null and never matches.
-                if ((subkey != null) && !flag && nmmProduct.Equals(subkey.GetValue("DisplayName"))) {
-                  flag = true;
+                if ((subkey != null) && !productFound && nmmProduct.Equals(subkey.GetValue("DisplayName"))) {
+                  productFound = true;
                   configProductType = "NMM";
                   break;
-                } else if ((subkey != null) && !flag && avamarProduct.Equals(subkey.GetValue("DisplayName"))) {
-                  flag = true;
+                } else if ((subkey != null) && !productFound && avamarProduct.Equals(subkey.GetValue("DisplayName"))) {
+                  productFound = true;
                   configProductType = "Avamar";
                   break;
                 }
@@ -95,7 +95,7 @@ namespace cnfchkui {
       }
 
       // If the setting is absent, this yields null, which falls through to the error branch.
-      if (flag == false) {
+      if (productFound == false) {
         //Read from the config file to see which product is installed
         configProductType = ConfigurationManager.AppSettings["producttype"];
       }
