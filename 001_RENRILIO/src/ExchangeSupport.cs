@@ -133,6 +133,7 @@ namespace RENRILIO
 				{
 					DirectoryEntry sRes_Entry = sResult.GetDirectoryEntry();
 					DirectoryEntries childEntries = sRes_Entry.Children;
+					string str_grp_logfilepath = Convert.ToString(sRes_Entry.Properties[msExchESEParamLogFilePath].Value);
 					// Get the list of database's under storage group
 					if (childEntries != null) // database's exist
 					{
@@ -142,7 +143,6 @@ namespace RENRILIO
 							{
 								string db_name = ch_Entry.Properties[cn].Value.ToString();
 								string db_edb_file = Convert.ToString(ch_Entry.Properties[msExchEDBFile].Value);
-								string str_grp_logfilepath = Convert.ToString(sRes_Entry.Properties[msExchESEParamLogFilePath].Value);
 								// A true result means the database file shares the log volume, so
 								// the database goes to failDB and the overall status becomes
 								// ERROR, as it does when either path is missing.
@@ -162,8 +162,7 @@ namespace RENRILIO
 					// A storage group passes only when it has a log path and its system path is
 					// exactly equal to it as a string, so any difference in case or a trailing
 					// separator puts it in the fail list.
-					string str_logfilepath = Convert.ToString(sRes_Entry.Properties[msExchESEParamLogFilePath].Value);
-					if (str_logfilepath.Length == 0 || str_logfilepath != Convert.ToString(sRes_Entry.Properties[msExchESEParamSystemPath].Value))
+					if (str_grp_logfilepath.Length == 0 || str_grp_logfilepath != Convert.ToString(sRes_Entry.Properties[msExchESEParamSystemPath].Value))
 					{
 						failGrp.Add(sRes_Entry.Name);
 						retStatus = ERROR;
